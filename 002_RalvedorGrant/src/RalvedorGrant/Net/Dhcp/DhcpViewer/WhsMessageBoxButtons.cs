@@ -1,0 +1,17 @@
+namespace RalvedorGrant.Net.Dhcp.DhcpViewer
+{
+    /// <summary>
+    /// Message box buttons that can be used in a MessageBoxBase
+    /// </summary>
+    public enum WhsMessageBoxButtons
+    {
+        /// <summary>
+        /// OK button only
+        /// </summary>
+        OK,
+        /// <summary>
+        /// A Finish and a Cancel button
+        /// </summary>
+        FinishCancel
+    }
+}
