@@ -3,7 +3,7 @@ using System.Net;
 using System.Net.NetworkInformation;
 using System.Text;
 using System.Collections.Generic;
-using RalvedorGrant.Net.Dhcp.Common.Tools;
+using static RalvedorGrant.Net.Dhcp.Common.Tools;
 using System.IO;
 using RalvedorGrant.Net.Dhcp.DhcpTypes;
 using System;

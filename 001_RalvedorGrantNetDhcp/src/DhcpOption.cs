@@ -4,8 +4,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Text;
-using RalvedorGrant.Net.Dhcp.Common.Tools;
-using static RalvedorGrant.Net.Dhcp.DhcpTypes;
+using static RalvedorGrant.Net.Dhcp.Common.Tools;
+using RalvedorGrant.Net.Dhcp.DhcpTypes;
 using System.Diagnostics;
 
 namespace RalvedorGrant.Net.Dhcp
@@ -92,7 +92,7 @@ namespace RalvedorGrant.Net.Dhcp
 				case DhcpMessageOption.Router:
 				case DhcpMessageOption.TimeServer:
 				case DhcpMessageOption.NameServer:
-				case DhcpMessageOption.DomainNameServer:
+				case DhcpMessageOption.DomainNameServers:
 				case DhcpMessageOption.LogServer:
 				case DhcpMessageOption.CookieServer:
 				case DhcpMessageOption.LPRServer:
@@ -249,7 +249,7 @@ namespace RalvedorGrant.Net.Dhcp
 				case DhcpMessageOption.Router:
 				case DhcpMessageOption.TimeServer:
 				case DhcpMessageOption.NameServer:
-				case DhcpMessageOption.DomainNameServer:
+				case DhcpMessageOption.DomainNameServers:
 				case DhcpMessageOption.LogServer:
 				case DhcpMessageOption.CookieServer:
 				case DhcpMessageOption.LPRServer:

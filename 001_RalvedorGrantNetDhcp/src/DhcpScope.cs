@@ -126,7 +126,7 @@ namespace RalvedorGrant.Net.Dhcp
                 int value = bytes[index] + extra;
                 if (value > 255)
                 {
-                    bytes[index] = (byte)(value - 255);
+                    bytes[index] = (byte)(value - 256);
                     extra = 1;
                 }
                 else
@@ -231,7 +231,7 @@ namespace RalvedorGrant.Net.Dhcp
                     {
                         using (RegistryKey subKey = optionsKey.OpenSubKey(optionName))
                         {
-                            DhcpTypes.DhcpMessageOption option = (DhcpTypes.DhcpMessageOption)Enum.Parse(typeof(DhcpTypes.DhcpMessageOption), optionName);
+                            DhcpTypes.DhcpMessageOption option = (DhcpTypes.DhcpMessageOption)Enum.Parse(typeof(DhcpTypes.DhcpMessageOption), optionName, true);
                             byte[] value = subKey.GetValue("Value", null) as byte[];
                             DhcpOption dhcpOption = new DhcpOption(value);
                             scope.options.Add(option, dhcpOption.Value);
@@ -298,7 +298,7 @@ namespace RalvedorGrant.Net.Dhcp
                                 return;
                             }
 
-                            ClientIdentifier identifier = new ClientIdentifier(DhcpTypes.HardwareType.Ethernet10Mb, PhysicalAddress.Parse(macAddress));
+                            ClientIdentifier identifier = new ClientIdentifier(DhcpTypes.HardwareType.Ethernet10Mb, PhysicalAddress.Parse(macAddress.ToUpper()));
                             DhcpLease lease = new DhcpLease(
                                     identifier.PhysicalAddress,
                                     IPAddress.Parse(leaseKey.GetValue("ClientAddress", "").ToString()),
@@ -378,7 +378,7 @@ namespace RalvedorGrant.Net.Dhcp
                     {
                         using (RegistryKey reservationKey = reservationsKey.OpenSubKey(reservationName))
                         {
-                            ClientIdentifier identifier = new ClientIdentifier(DhcpTypes.HardwareType.Ethernet10Mb, PhysicalAddress.Parse(reservationName));
+                            ClientIdentifier identifier = new ClientIdentifier(DhcpTypes.HardwareType.Ethernet10Mb, PhysicalAddress.Parse(reservationName.ToUpper()));
                             DhcpReservation reservation = new DhcpReservation(
                                 identifier.PhysicalAddress,
                                 IPAddress.Parse(reservationKey.GetValue("ClientAddress", "").ToString()),

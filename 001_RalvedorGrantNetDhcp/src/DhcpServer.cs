@@ -58,7 +58,9 @@ namespace RalvedorGrant.Net.Dhcp
                 if (clientIdentifier != null)
                 {
                     response = GetLease(request, clientIdentifier, requestedIP);
-                    response.Options[DhcpMessageOption.MessageType] = MessageType.Ack;
+                    // GetLease has already marked a request for another address as Nack
+                    if (response.Options[DhcpMessageOption.MessageType] == null)
+                        response.Options[DhcpMessageOption.MessageType] = MessageType.Ack;
                     // Mark lease as Active
                     var l = scope.Leases[clientIdentifier];
                     l.LeaseState = LeaseState.Active;
@@ -101,7 +103,7 @@ namespace RalvedorGrant.Net.Dhcp
 
         private DhcpMessage OnDecline(DhcpMessage request)
         {
-            var clientIdentifier = new ClientIdentifier(HardwareType.Ethernet, request.ClientHardwareAddress);
+            var clientIdentifier = new ClientIdentifier(HardwareType.Ethernet10Mb, request.ClientHardwareAddress);
             var declinedIP = request.Options[DhcpMessageOption.RequestedIPAddress] as IPAddress;
             // If the leases contain the client identifier, remove it and add the ip to the list of declined addresses
             lock (scope.Leases)

@@ -895,7 +895,7 @@ namespace RalvedorGrant.Net.Dhcp.DhcpViewer
                 // The dictionary already holds every stored reservation, so SaveReservations
                 // writes back the full set plus the new entry. Dictionary.Add throws if the key is
                 // already present.
-                reservations.Add(new ClientIdentifier(HardwareType.Ethernet, this.newReservation.PhysicalAddress), this.newReservation);
+                reservations.Add(new ClientIdentifier(HardwareType.Ethernet10Mb, this.newReservation.PhysicalAddress), this.newReservation);
                 DhcpScope.SaveReservations(reservations);
                 // Reload only after the save, so the service picks up the set that includes the
                 // new reservation.

@@ -333,10 +333,10 @@ namespace RalvedorGrant.Net.Dhcp.DhcpViewer
 
                 DhcpScope.LoadReservations(r);
 
-                // The key is rebuilt from hardware type Eth10Mb and the physical address, so only
+                // The key is rebuilt from hardware type Ethernet10Mb and the physical address, so only
                 // entries keyed that way match; when none matches, Remove leaves the set unchanged
                 // and it is still saved.
-                r.Remove(new ClientIdentifier(RalvedorGrant.Net.Dhcp.DhcpTypes.HardwareType.Eth10Mb, rs.PhysicalAddress));
+                r.Remove(new ClientIdentifier(RalvedorGrant.Net.Dhcp.DhcpTypes.HardwareType.Ethernet10Mb, rs.PhysicalAddress));
 
                 DhcpScope.SaveReservations(r);
                 DhcpScope.RaiseReservationReload();

@@ -173,11 +173,11 @@ namespace RalvedorGrant.Net.Dhcp.DhcpViewer
 			// kept, e.g. 1 day gives 86400; fractions of a second are dropped.
 			if (this.leaseTimeEditor1.LeaseTime >= new TimeSpan(8, 0, 0))
 			{
-				scope.Options[DhcpTypes.DhcpMessageOption.AddressLeaseTime] = (uint)this.leaseTimeEditor1.LeaseTime.TotalSeconds;
+				scope.Options[DhcpTypes.DhcpMessageOption.IPAddressLeaseTime] = (uint)this.leaseTimeEditor1.LeaseTime.TotalSeconds;
 			}
 			else
 			{
-				scope.Options[DhcpTypes.DhcpMessageOption.AddressLeaseTime] = (uint)28800; //8 hours
+				scope.Options[DhcpTypes.DhcpMessageOption.IPAddressLeaseTime] = (uint)28800; //8 hours
 			}
 
 			// The domain option is written only when the box has text.
@@ -310,9 +310,9 @@ namespace RalvedorGrant.Net.Dhcp.DhcpViewer
 			this.addressRangeStartTextBox.Tag = this.addressRangeStartTextBox.Text = scope.StartAddress.ToString();
 			this.addressRangeEndTextBox.Tag = this.addressRangeEndTextBox.Text = scope.EndAddress.ToString();
 
-			if (scope.Options.ContainsKey(DhcpTypes.DhcpMessageOption.AddressLeaseTime))
+			if (scope.Options.ContainsKey(DhcpTypes.DhcpMessageOption.IPAddressLeaseTime))
 			{
-				uint leaseTime = (uint)(scope.Options[DhcpTypes.DhcpMessageOption.AddressLeaseTime]);
+				uint leaseTime = (uint)(scope.Options[DhcpTypes.DhcpMessageOption.IPAddressLeaseTime]);
 				// The stored lease is in seconds, e.g. 28800 becomes 8:00:00.
 				TimeSpan t = new TimeSpan(0, 0, (int)leaseTime);
 				this.leaseTimeEditor1.Tag = this.leaseTimeEditor1.LeaseTime = t;
