@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Net;
 using System.Net.NetworkInformation;
-using System.Threading;
 using RalvedorGrant.Net.Dhcp;
 using RalvedorGrant.Net.Dhcp.DhcpTypes;
 using Xunit;
@@ -12,7 +10,7 @@ using static RalvedorGrant.Tests.TestData;
 namespace RalvedorGrant.Tests
 {
     /// <summary>
-    /// One server listens for the whole class, as console mode starts it: port 67 binds once a process.
+    /// One server listens for the whole collection, as console mode starts it: port 67 binds once a process.
     /// </summary>
     public class ListeningServerFixture : IDisposable
     {
@@ -51,25 +49,19 @@ namespace RalvedorGrant.Tests
         }
     }
 
-    public class ListeningServerTests : IClassFixture<ListeningServerFixture>
+    [CollectionDefinition("Listening server")]
+    public class ListeningServerCollection : ICollectionFixture<ListeningServerFixture>
+    {
+    }
+
+    [Collection("Listening server")]
+    public class ListeningServerTests
     {
         readonly ListeningServerFixture fixture;
 
         public ListeningServerTests(ListeningServerFixture fixture)
         {
             this.fixture = fixture;
-        }
-
-        static bool Within(int seconds, Func<bool> condition)
-        {
-            Stopwatch watch = Stopwatch.StartNew();
-            while (!condition())
-            {
-                if (watch.Elapsed.TotalSeconds > seconds)
-                    return false;
-                Thread.Sleep(200);
-            }
-            return true;
         }
 
         static Dictionary<ClientIdentifier, DhcpLease> StoredLeases()

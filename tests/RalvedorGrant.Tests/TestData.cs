@@ -1,4 +1,7 @@
+using System;
+using System.Diagnostics;
 using System.Net;
+using System.Threading;
 using System.Net.NetworkInformation;
 using RalvedorGrant.Net.Dhcp;
 using RalvedorGrant.Net.Dhcp.DhcpTypes;
@@ -12,6 +15,21 @@ namespace RalvedorGrant.Tests
     {
         public static readonly IPAddress Start = IPAddress.Parse("192.168.50.10");
         public static readonly IPAddress End = IPAddress.Parse("192.168.50.20");
+
+        /// <summary>
+        /// Waits up to the given seconds for the condition to hold.
+        /// </summary>
+        public static bool Within(int seconds, Func<bool> condition)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (watch.Elapsed.TotalSeconds > seconds)
+                    return false;
+                Thread.Sleep(200);
+            }
+            return true;
+        }
 
         public static IPAddress Ip(string text)
         {

@@ -187,14 +187,7 @@ namespace RalvedorGrant.Net.Dhcp.DhcpViewer
 			}
 			DhcpScope.SaveScope(scope);
 			// Signal the service that the scope data is changed
-			EventWaitHandleSecurity eventSecurity = new EventWaitHandleSecurity();
-			EventWaitHandleAccessRule eventRule = new EventWaitHandleAccessRule("Everyone", EventWaitHandleRights.FullControl, AccessControlType.Allow);
-			eventSecurity.AddAccessRule(eventRule);
-			bool createdNew = false;
-			// The named event grants Everyone full control so a process under another account can
-			// open it. AutoReset releases one waiter per Set.
-			EventWaitHandle myEvent = new EventWaitHandle(false, EventResetMode.AutoReset, "Ralvedor's DHCP Server Scope", out createdNew, eventSecurity);
-			myEvent.Set();
+			DhcpScope.RaiseScopeReload();
 			StartServiceIfNotStarted();
 		}
 
