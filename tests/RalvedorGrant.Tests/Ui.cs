@@ -56,11 +56,13 @@ namespace RalvedorGrant.Tests
         /// </summary>
         public static void WhenShown<T>(Action<T> answer) where T : Form
         {
+            // Mono keeps closed dialogs that nobody disposed among the open forms.
+            Form[] before = Application.OpenForms.Cast<Form>().ToArray();
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
             timer.Interval = 100;
             timer.Tick += delegate
             {
-                T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+                T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible && !before.Contains(f));
                 if (form == null)
                     return;
                 timer.Dispose();
