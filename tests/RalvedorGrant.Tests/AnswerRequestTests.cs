@@ -10,13 +10,6 @@ namespace RalvedorGrant.Tests
 {
     public class AnswerRequestTests
     {
-        static Dictionary<ClientIdentifier, DhcpLease> StoredLeases()
-        {
-            Dictionary<ClientIdentifier, DhcpLease> leases = new Dictionary<ClientIdentifier, DhcpLease>();
-            DhcpScope.LoadLeases(leases);
-            return leases;
-        }
-
         [Fact]
         public void DiscoverOffersTheRequestedAddressWhenFreeAndInRangeElseTheFirstFree()
         {

@@ -57,20 +57,6 @@ namespace RalvedorGrant.Tests
             return menu.Items.Cast<ToolStripItem>().Single(item => item.Text == text);
         }
 
-        static Dictionary<ClientIdentifier, DhcpReservation> StoredReservations()
-        {
-            Dictionary<ClientIdentifier, DhcpReservation> reservations = new Dictionary<ClientIdentifier, DhcpReservation>();
-            DhcpScope.LoadReservations(reservations);
-            return reservations;
-        }
-
-        static Dictionary<ClientIdentifier, DhcpLease> StoredLeases()
-        {
-            Dictionary<ClientIdentifier, DhcpLease> leases = new Dictionary<ClientIdentifier, DhcpLease>();
-            DhcpScope.LoadLeases(leases);
-            return leases;
-        }
-
         [Fact]
         public void TabOpensOnTheLeasesAndSwitchesBetweenViews()
         {

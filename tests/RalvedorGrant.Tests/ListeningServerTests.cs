@@ -64,13 +64,6 @@ namespace RalvedorGrant.Tests
             this.fixture = fixture;
         }
 
-        static Dictionary<ClientIdentifier, DhcpLease> StoredLeases()
-        {
-            Dictionary<ClientIdentifier, DhcpLease> leases = new Dictionary<ClientIdentifier, DhcpLease>();
-            DhcpScope.LoadLeases(leases);
-            return leases;
-        }
-
         [Fact]
         public void ListenLoadsTheRegistryAndBindsTheDhcpPort()
         {

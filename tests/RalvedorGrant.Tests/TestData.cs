@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Net;
 using System.Threading;
@@ -55,6 +56,20 @@ namespace RalvedorGrant.Tests
             scope.Options[DhcpMessageOption.DomainName] = "home.test";
             DhcpScope.SaveScope(scope);
             return scope;
+        }
+
+        public static Dictionary<ClientIdentifier, DhcpLease> StoredLeases()
+        {
+            Dictionary<ClientIdentifier, DhcpLease> leases = new Dictionary<ClientIdentifier, DhcpLease>();
+            DhcpScope.LoadLeases(leases);
+            return leases;
+        }
+
+        public static Dictionary<ClientIdentifier, DhcpReservation> StoredReservations()
+        {
+            Dictionary<ClientIdentifier, DhcpReservation> reservations = new Dictionary<ClientIdentifier, DhcpReservation>();
+            DhcpScope.LoadReservations(reservations);
+            return reservations;
         }
 
         public static DhcpMessage Request(MessageType type, PhysicalAddress mac, IPAddress requested = null, IPAddress client = null)

@@ -25,16 +25,9 @@ namespace RalvedorGrant.Tests
 
         static void SaveReservation(string mac, string ip)
         {
-            Dictionary<ClientIdentifier, DhcpReservation> reservations = Reservations();
+            Dictionary<ClientIdentifier, DhcpReservation> reservations = StoredReservations();
             reservations.Add(new ClientIdentifier(Mac(mac)), new DhcpReservation(Mac(mac), Ip(ip), "reserved", ""));
             DhcpScope.SaveReservations(reservations);
-        }
-
-        internal static Dictionary<ClientIdentifier, DhcpReservation> Reservations()
-        {
-            Dictionary<ClientIdentifier, DhcpReservation> reservations = new Dictionary<ClientIdentifier, DhcpReservation>();
-            DhcpScope.LoadReservations(reservations);
-            return reservations;
         }
 
         /// <summary>
@@ -173,7 +166,7 @@ namespace RalvedorGrant.Tests
                 Press(wizard, "cancelButton");
             });
 
-            Assert.Single(Reservations());
+            Assert.Single(StoredReservations());
         }
 
         [Fact]
@@ -239,7 +232,7 @@ namespace RalvedorGrant.Tests
                 Assert.Equal(DialogResult.Cancel, wizard.DialogResult);
             });
 
-            Assert.Single(Reservations());
+            Assert.Single(StoredReservations());
         }
 
         [Fact]
@@ -276,7 +269,7 @@ namespace RalvedorGrant.Tests
                 }
             });
 
-            Assert.Equal(2, Reservations().Count);
+            Assert.Equal(2, StoredReservations().Count);
         }
     }
 
@@ -307,7 +300,7 @@ namespace RalvedorGrant.Tests
                 WizardTests.Press(wizard, "nextButton");
 
                 Assert.Equal("wizardStep4Panel", WizardTests.Page(wizard));
-                Assert.Equal(Ip("192.168.50.17"), WizardTests.Reservations()[client].ClientAddress);
+                Assert.Equal(Ip("192.168.50.17"), StoredReservations()[client].ClientAddress);
                 Assert.True(Within(5, () => fixture.Server.Scope.Reservations.ContainsKey(client)));
                 WizardTests.Press(wizard, "finishButton");
             }, console => Assert.Contains("tv|lounge|192.168.50.17|00AABBCC0021", DhcpTabTests.Rows(console)));
