@@ -55,6 +55,9 @@ namespace RalvedorGrant.Net.Dhcp
             lock (scope.Leases)
             {
                 requestedIP = request.Options[DhcpMessageOption.RequestedIPAddress] as IPAddress;
+                // A renewing or rebinding client asks for its address in ciaddr
+                if (requestedIP == null && !request.ClientAddress.Equals(IPAddress.Any))
+                    requestedIP = request.ClientAddress;
                 if (clientIdentifier != null)
                 {
                     response = GetLease(request, clientIdentifier, requestedIP);
@@ -95,10 +98,11 @@ namespace RalvedorGrant.Net.Dhcp
             return null;
         }
 
-        // on standby
         private DhcpMessage OnInform(DhcpMessage request)
         {
-            return DhcpMessage.ReplyFromRequest(request);
+            var response = DhcpMessage.ReplyFromRequest(request);
+            response.Options[DhcpMessageOption.MessageType] = MessageType.Ack;
+            return response;
         }
 
         private DhcpMessage OnDecline(DhcpMessage request)
@@ -701,15 +705,16 @@ namespace RalvedorGrant.Net.Dhcp
             lock (scope.Leases)
             {
                 DhcpLease lease;
+                var leaseIP = requestedIP;
                 lock (scope)
                 {
                     // Create a new lease and add it to the list.
                     if (requestedIP == null || IsAddressInUse(requestedIP)
                         || !Tools.IsAddressInRange(scope.StartAddress, scope.EndAddress, requestedIP))
                     {
-                        requestedIP = GetFreeAddress();
+                        leaseIP = GetFreeAddress();
                     }
-                    lease = new DhcpLease(clientIdentifier.PhysicalAddress, requestedIP, DateTime.Now.AddMinutes(1));
+                    lease = new DhcpLease(clientIdentifier.PhysicalAddress, leaseIP, DateTime.Now.AddMinutes(1));
                     if (traceSwitch.TraceVerbose)
                     {
                         Trace.WriteLine("");
@@ -726,13 +731,13 @@ namespace RalvedorGrant.Net.Dhcp
                 // Per the RFC, the DHCP server should apply the address if:
                 // -> the client is in an INIT state (discovery or no address)
                 // -> the client is in SELECTING state (MUST contain Server ID and Requested IP Address)
-                ApplyIPAddress(response, requestType, requestedIP, requestedIP);
+                ApplyIPAddress(response, requestType, requestedIP, leaseIP);
                 response.Options[DhcpMessageOption.IPAddressLeaseTime] = scope.Options[DhcpMessageOption.IPAddressLeaseTime];
             }
         }
         private IPAddress GetFreeAddress()
         {
-            for (var address = scope.StartAddress; !address.Equals(scope.EndAddress); address = DhcpScope.Increment(address))
+            for (var address = scope.StartAddress; !address.Equals(DhcpScope.Increment(scope.EndAddress)); address = DhcpScope.Increment(address))
             {
                 if (!IsAddressInUse(address))
                 {

@@ -32,6 +32,10 @@ namespace RalvedorGrant.Tests
             Assert.Equal(Ip("192.168.50.10"), second.YourClientAddress);
             Assert.Equal(Ip("192.168.50.11"), outside.YourClientAddress);
             Assert.Equal(3, StoredLeases().Count);
+
+            for (int i = 0; i < 7; i++)
+                Answer(server, Request(MessageType.Discover, Mac("00AABBCC01" + i.ToString("X2"))));
+            Assert.Equal(End, Answer(server, Request(MessageType.Discover, Mac("00AABBCC0200"))).YourClientAddress);
         }
 
         [Fact]
@@ -77,6 +81,36 @@ namespace RalvedorGrant.Tests
         }
 
         [Fact]
+        public void RenewalWithTheLeasedAddressInCiaddrIsAcked()
+        {
+            SaveScope();
+            DhcpServer server = new DhcpServer();
+            Answer(server, Request(MessageType.Discover, Mac("00AABBCC000B"), Ip("192.168.50.14")));
+            Answer(server, Request(MessageType.Request, Mac("00AABBCC000B"), Ip("192.168.50.14")));
+
+            DhcpMessage renewal = Answer(server, Request(MessageType.Request, Mac("00AABBCC000B"), null, Ip("192.168.50.14")));
+
+            Assert.Equal(MessageType.Ack, renewal.Options[DhcpMessageOption.MessageType]);
+            Assert.Equal(Ip("192.168.50.14"), renewal.YourClientAddress);
+            Assert.Equal(86400u, renewal.Options[DhcpMessageOption.IPAddressLeaseTime]);
+        }
+
+        [Fact]
+        public void RequestWithoutALeaseForATakenOrOutOfScopeAddressIsNaked()
+        {
+            SaveScope();
+            DhcpServer server = new DhcpServer();
+            Answer(server, Request(MessageType.Discover, Mac("00AABBCC000C"), Ip("192.168.50.14")));
+            Answer(server, Request(MessageType.Request, Mac("00AABBCC000C"), Ip("192.168.50.14")));
+
+            DhcpMessage taken = Answer(server, Request(MessageType.Request, Mac("00AABBCC000D"), Ip("192.168.50.14")));
+            DhcpMessage outside = Answer(server, Request(MessageType.Request, Mac("00AABBCC000E"), Ip("192.168.7.20")));
+
+            Assert.Equal(MessageType.Nack, taken.Options[DhcpMessageOption.MessageType]);
+            Assert.Equal(MessageType.Nack, outside.Options[DhcpMessageOption.MessageType]);
+        }
+
+        [Fact]
         public void ReleaseRemovesOnlyTheClientsOwnLease()
         {
             SaveScope();
@@ -119,6 +153,7 @@ namespace RalvedorGrant.Tests
             DhcpMessage reply = Answer(server, Request(MessageType.Inform, Mac("00AABBCC000A"), null, Ip("192.168.50.40")));
 
             Assert.Equal(MessageOpCode.Reply, reply.OpCode);
+            Assert.Equal(MessageType.Ack, reply.Options[DhcpMessageOption.MessageType]);
             Assert.Equal(Ip("192.168.50.40"), reply.ClientAddress);
             Assert.Equal("home.test", reply.Options[DhcpMessageOption.DomainName]);
         }
