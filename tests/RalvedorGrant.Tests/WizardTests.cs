@@ -98,7 +98,8 @@ namespace RalvedorGrant.Tests
             {
                 computer.SetValue("MachineName", name);
                 computer.SetValue("MachineDescription", description);
-                computer.SetValue("IPAddress", ip);
+                if (ip != null)
+                    computer.SetValue("IPAddress", ip);
                 computer.SetValue("MacAddress", mac);
             }
         }
@@ -179,6 +180,7 @@ namespace RalvedorGrant.Tests
             WriteComputer("1", "den-pc", "den", arp[0], "00:aa:bb:cc:00:42");
             WriteComputer("2", "attic-pc", "attic", "192.168.50.33", "00AABBCC0043");
             WriteComputer("3", "reserved-pc", "", "192.168.50.19", "00:aa:bb:cc:00:41");
+            WriteComputer("4", "offline-pc", "", null, "00AABBCC0044");
             InWizard(wizard =>
             {
                 Press(wizard, "nextButton");

@@ -80,7 +80,7 @@ namespace RalvedorGrant.Net.Dhcp.DhcpViewer
                         // rather than skipping this computer.
                         computer.ipAddress = IPAddress.Parse(ip);
                     }
-                    if (computer.name != "" || computer.ipAddress == null)
+                    if (computer.name != "" && computer.ipAddress != null)
                     {
                         cc.Add (computer);
                     }
