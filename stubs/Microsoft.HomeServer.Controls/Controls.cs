@@ -45,16 +45,25 @@ namespace Microsoft.HomeServer.Controls
     }
 
     /// <summary>
-    /// A balloon tooltip that points at a control.
+    /// A balloon tooltip that points at a control. Active only governs popping up on hover:
+    /// a balloon shown by Show goes through its own tip, which is always active, and is placed
+    /// at the control's middle rather than under the mouse, where leaving the control hides it.
     /// </summary>
     public class MessageBubble : ToolTip
     {
+        private readonly ToolTip balloon = new ToolTip();
+
         public void Show(Control control, ToolTipIcon icon, string title, string text, int duration, int initialDelay)
         {
             InitialDelay = initialDelay;
-            ToolTipIcon = icon;
-            ToolTipTitle = title;
-            Show(text, control, duration);
+            ToolTipIcon = balloon.ToolTipIcon = icon;
+            ToolTipTitle = balloon.ToolTipTitle = title;
+            balloon.Show(text, control, control.Width / 2, control.Height / 2, duration);
+        }
+
+        public new void Hide(IWin32Window window)
+        {
+            balloon.Hide(window);
         }
     }
 
