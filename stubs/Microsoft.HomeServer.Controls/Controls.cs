@@ -55,8 +55,7 @@ namespace Microsoft.HomeServer.Controls
 
         public void Show(Control control, ToolTipIcon icon, string title, string text, int duration, int initialDelay)
         {
-            InitialDelay = initialDelay;
-            ToolTipIcon = balloon.ToolTipIcon = icon;
+            balloon.ToolTipIcon = icon;
             ToolTipTitle = balloon.ToolTipTitle = title;
             balloon.Show(text, control, control.Width / 2, control.Height / 2, duration);
         }
