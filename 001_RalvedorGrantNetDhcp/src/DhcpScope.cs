@@ -480,6 +480,11 @@ namespace RalvedorGrant.Net.Dhcp
                     lock (this)
                     {
                         DhcpScope scope = LoadScope();
+                        // A missing or invalid scope keeps the one in use
+                        if (scope == null)
+                        {
+                            continue;
+                        }
                         this.description = scope.description;
                         this.endAddress = scope.endAddress;
                         this.name = scope.name;

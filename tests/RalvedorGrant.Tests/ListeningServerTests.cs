@@ -105,6 +105,9 @@ namespace RalvedorGrant.Tests
             Assert.True(Within(5, () => fixture.Server.Scope.Leases.ContainsKey(leased)));
 
             DhcpScope saved = DhcpScope.LoadScope();
+            DhcpScope.SaveScope(new DhcpScope(IPAddress.None, End));
+            DhcpScope.RaiseScopeReload();
+            System.Threading.Thread.Sleep(1000);
             saved.EndAddress = Ip("192.168.50.30");
             DhcpScope.SaveScope(saved);
             DhcpScope.RaiseScopeReload();
