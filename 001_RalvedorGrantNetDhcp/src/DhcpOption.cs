@@ -135,9 +135,10 @@ namespace RalvedorGrant.Net.Dhcp
 					break;
 				case DhcpMessageOption.BootFileSize:
 				case DhcpMessageOption.MaximumDatagramReassemblySize:
+				case DhcpMessageOption.InterfaceMTU:
 				case DhcpMessageOption.MaximumDHCPMessageSize:
 
-					this.value = reader.ReadShort();
+					this.value = reader.ReadUShort();
 					break;
 				case DhcpMessageOption.IPForwarding:
 				case DhcpMessageOption.NonLocaSourceRouting:
@@ -157,9 +158,9 @@ namespace RalvedorGrant.Net.Dhcp
 					for (int i = 0; i < length / 8; i++)
 						policyFilters[i] = new PolicyFilterOption(reader);
 
+					this.value = policyFilters;
 					break;
 				case DhcpMessageOption.DefaultIPTimeToLive:
-				case DhcpMessageOption.InterfaceMTU:
 				case DhcpMessageOption.TCPDefaultTTL:
 					this.value = reader.ReadByte();
 					break;
@@ -169,6 +170,7 @@ namespace RalvedorGrant.Net.Dhcp
 					for (int i = 0; i < length / 2; i++)
 						plateaus[i] = reader.ReadUShort();
 
+					this.value = plateaus;
 					break;
 				case DhcpMessageOption.StaticRoute:
 					// Each static route entry takes 8 bytes of payload.
@@ -176,6 +178,7 @@ namespace RalvedorGrant.Net.Dhcp
 					for (int i = 0; i < length / 8; i++)
 						staticRoutes[i] = new StaticRouterOption(reader);
 
+					this.value = staticRoutes;
 					break;
 				case DhcpMessageOption.NetBIOSoverTCPIPNodeType:
 					this.value = (DhcpTypes.NodeType)reader.ReadByte();
@@ -242,9 +245,9 @@ namespace RalvedorGrant.Net.Dhcp
 				case DhcpMessageOption.RenewalT1Time:
 				case DhcpMessageOption.RenewalT2Time:
 					output = new byte[4 + 2];
-					// Convert.ToInt32 accepts both int and uint values. A uint above int.MaxValue
-					// throws OverflowException.
-					Array.Copy(Bytes.FromInt32(Convert.ToInt32(value)), 0, output, 2, 4);
+					// Convert.ToInt64 accepts both int and uint values, so a negative int and a
+					// uint above int.MaxValue, such as an infinite lease, both keep their 4 bytes.
+					Array.Copy(Bytes.FromUInt32((uint)Convert.ToInt64(value)), 0, output, 2, 4);
 					break;
 				case DhcpMessageOption.Router:
 				case DhcpMessageOption.TimeServer:
@@ -301,6 +304,7 @@ namespace RalvedorGrant.Net.Dhcp
 					break;
 				case DhcpMessageOption.BootFileSize:
 				case DhcpMessageOption.MaximumDatagramReassemblySize:
+				case DhcpMessageOption.InterfaceMTU:
 				case DhcpMessageOption.MaximumDHCPMessageSize:
 					// The buffer is 2 header bytes plus a 2-byte value.
 					output = new byte[4 + 0];
@@ -333,7 +337,6 @@ namespace RalvedorGrant.Net.Dhcp
 
 					break;
 				case DhcpMessageOption.DefaultIPTimeToLive:
-				case DhcpMessageOption.InterfaceMTU:
 				case DhcpMessageOption.TCPDefaultTTL:
 					output = new byte[1 + 2];
 					output[2] = (byte)value;
@@ -472,9 +475,10 @@ namespace RalvedorGrant.Net.Dhcp
 			messageTypes.Add((DhcpMessageOption)66, typeof(string));
 			messageTypes.Add((DhcpMessageOption)67, typeof(string));
 
-			messageTypes.Add((DhcpMessageOption)13, typeof(short));
-			messageTypes.Add((DhcpMessageOption)22, typeof(short));
-			messageTypes.Add((DhcpMessageOption)57, typeof(short));
+			messageTypes.Add((DhcpMessageOption)13, typeof(UInt16));
+			messageTypes.Add((DhcpMessageOption)22, typeof(UInt16));
+			messageTypes.Add((DhcpMessageOption)26, typeof(UInt16));
+			messageTypes.Add((DhcpMessageOption)57, typeof(UInt16));
 
 			messageTypes.Add((DhcpMessageOption)19, typeof(bool));
 			messageTypes.Add((DhcpMessageOption)20, typeof(bool));
@@ -490,7 +494,6 @@ namespace RalvedorGrant.Net.Dhcp
 			messageTypes.Add((DhcpMessageOption)21, typeof(PolicyFilterOption[]));
 
 			messageTypes.Add((DhcpMessageOption)23, typeof(byte));
-			messageTypes.Add((DhcpMessageOption)26, typeof(byte));
 			messageTypes.Add((DhcpMessageOption)37, typeof(byte));
 
 			messageTypes.Add((DhcpMessageOption)25, typeof(UInt16[]));
@@ -523,6 +526,8 @@ namespace RalvedorGrant.Net.Dhcp
 			else if (t == typeof(uint))
 				return o.ToString();
 			else if (t == typeof(byte))
+				return o.ToString();
+			else if (t == typeof(UInt16))
 				return o.ToString();
 			else if (t == typeof(string))
 				return o.ToString();

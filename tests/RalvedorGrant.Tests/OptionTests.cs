@@ -36,6 +36,20 @@ namespace RalvedorGrant.Tests
             Assert.Equal(value, read.Value);
         }
 
+        [Theory]
+        [InlineData("15-08-0A-00-00-00-FF-00-00-00")]
+        [InlineData("19-04-05-DC-02-40")]
+        [InlineData("21-08-0A-01-00-00-C0-A8-32-01")]
+        [InlineData("1A-02-05-DC")]
+        [InlineData("39-02-FF-00")]
+        [InlineData("33-04-FF-FF-FF-FF")]
+        public void OptionsReadOffTheWireWriteBackTheSameBytes(string wire)
+        {
+            DhcpOption read = new DhcpOption(wire.Split('-').Select(b => Convert.ToByte(b, 16)).ToArray());
+
+            Assert.Equal(wire, BitConverter.ToString(DhcpOption.GetBytes(read.MessageCode, read.Value)));
+        }
+
         [Fact]
         public void FullyQualifiedDomainNameRoundTripsFlagsCodesAndName()
         {
