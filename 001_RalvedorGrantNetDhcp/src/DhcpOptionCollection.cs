@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Runtime.Serialization;
 
 namespace RalvedorGrant.Net.Dhcp
 {
@@ -11,6 +12,11 @@ namespace RalvedorGrant.Net.Dhcp
         #region Constructors
 
         public DhcpOptionCollection()
+        {
+        }
+
+        protected DhcpOptionCollection(SerializationInfo info, StreamingContext context)
+            : base(info, context)
         {
         }
 

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
+using System.Runtime.Serialization.Formatters.Binary;
 using RalvedorGrant.Net.Dhcp;
 using RalvedorGrant.Net.Dhcp.DhcpTypes;
 using Xunit;
@@ -48,6 +50,19 @@ namespace RalvedorGrant.Tests
             DhcpOption read = new DhcpOption(wire.Split('-').Select(b => Convert.ToByte(b, 16)).ToArray());
 
             Assert.Equal(wire, BitConverter.ToString(DhcpOption.GetBytes(read.MessageCode, read.Value)));
+        }
+
+        [Fact]
+        public void OptionCollectionSurvivesBinarySerialization()
+        {
+            DhcpOptionCollection options = new DhcpOptionCollection();
+            options[DhcpMessageOption.DomainName] = "home.test";
+            BinaryFormatter formatter = new BinaryFormatter();
+            MemoryStream stream = new MemoryStream();
+            formatter.Serialize(stream, options);
+            stream.Position = 0;
+
+            Assert.Equal("home.test", ((DhcpOptionCollection)formatter.Deserialize(stream))[DhcpMessageOption.DomainName]);
         }
 
         [Fact]
