@@ -138,9 +138,9 @@ namespace RalvedorGrant.Net.Dhcp {
             this.RelayAgentAddress = IPAddress.Any;
             this.YourClientAddress = IPAddress.Any;
             // Fixed widths match the 64-byte sname and 128-byte file fields so GetBytes keeps the
-            // layout without truncation.
-            sname = new String(' ', 64);
-            file = new String(' ', 128);
+            // layout without truncation; NULs leave both fields empty on the wire.
+            sname = new String('\0', 64);
+            file = new String('\0', 128);
             options = new DhcpOptionCollection();
         }
 
@@ -309,11 +309,11 @@ namespace RalvedorGrant.Net.Dhcp {
         }
 
         /// <summary>
-        /// Pads with spaces, not NULs, to reach the field width.
+        /// Pads with NULs to reach the field width.
         /// </summary>
         private static string CleanString(string s, int desiredLength) {
             if (s.Length < desiredLength) {
-                s += new string(' ', desiredLength - s.Length);
+                s += new string('\0', desiredLength - s.Length);
             } else if (s.Length > desiredLength) {
                 s = s.Substring(0, desiredLength);
             }

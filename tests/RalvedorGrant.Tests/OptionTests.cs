@@ -124,6 +124,8 @@ namespace RalvedorGrant.Tests
             Assert.Equal(Ip("192.168.1.9"), message.Options[DhcpMessageOption.RequestedIPAddress]);
             Assert.Equal(2, message.Options.Count);
             Assert.Equal(wire.Take(250), message.GetBytes().Take(250));
+            DhcpMessage built = Request(MessageType.Discover, Mac("00AABBCCDDEE"));
+            Assert.Equal(new string('\0', 64 + 128), built.ServerHostName + built.BootFilename);
         }
     }
 }
