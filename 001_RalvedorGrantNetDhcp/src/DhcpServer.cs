@@ -64,9 +64,10 @@ namespace RalvedorGrant.Net.Dhcp
                     // GetLease has already marked a request for another address as Nack
                     if (response.Options[DhcpMessageOption.MessageType] == null)
                         response.Options[DhcpMessageOption.MessageType] = MessageType.Ack;
-                    // Mark lease as Active
+                    // Mark lease as Active once it is acknowledged
                     var l = scope.Leases[clientIdentifier];
-                    l.LeaseState = LeaseState.Active;
+                    if ((MessageType)response.Options[DhcpMessageOption.MessageType] == MessageType.Ack)
+                        l.LeaseState = LeaseState.Active;
                     // Save the Leases to file
                     DhcpScope.SaveLeases(scope.Leases);
                 }
@@ -724,9 +725,12 @@ namespace RalvedorGrant.Net.Dhcp
                 scope.Leases.Add(clientIdentifier, lease);
                 lease.Name = hostName;
 
-                // If not offering, assume ACK, set Pending and a much shorter lease time
+                // Set Pending; an offer or a request that is NAKed gets a much shorter lease time,
+                // a request for the address it gets the full lease time
                 lease.LeaseState = LeaseState.Pending;
-                lease.Expires = DateTime.Now.AddMinutes(1);
+                lease.Expires = requestType == MessageType.Request && leaseIP.Equals(requestedIP)
+                    ? DateTime.Now.AddSeconds((UInt32)scope.Options[DhcpMessageOption.IPAddressLeaseTime])
+                    : DateTime.Now.AddMinutes(1);
 
                 // Per the RFC, the DHCP server should apply the address if:
                 // -> the client is in an INIT state (discovery or no address)

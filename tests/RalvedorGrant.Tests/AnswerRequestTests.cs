@@ -96,18 +96,22 @@ namespace RalvedorGrant.Tests
         }
 
         [Fact]
-        public void RequestWithoutALeaseForATakenOrOutOfScopeAddressIsNaked()
+        public void RequestWithoutALeaseIsAckedForAFreeAddressAndNakedForATakenOrOutOfScopeOne()
         {
             SaveScope();
             DhcpServer server = new DhcpServer();
             Answer(server, Request(MessageType.Discover, Mac("00AABBCC000C"), Ip("192.168.50.14")));
             Answer(server, Request(MessageType.Request, Mac("00AABBCC000C"), Ip("192.168.50.14")));
 
+            DhcpMessage free = Answer(server, Request(MessageType.Request, Mac("00AABBCC000F"), Ip("192.168.50.16")));
             DhcpMessage taken = Answer(server, Request(MessageType.Request, Mac("00AABBCC000D"), Ip("192.168.50.14")));
             DhcpMessage outside = Answer(server, Request(MessageType.Request, Mac("00AABBCC000E"), Ip("192.168.7.20")));
 
+            Assert.Equal(MessageType.Ack, free.Options[DhcpMessageOption.MessageType]);
+            Assert.True(StoredLeases()[new ClientIdentifier(Mac("00AABBCC000F"))].Expires > DateTime.Now.AddHours(23));
             Assert.Equal(MessageType.Nack, taken.Options[DhcpMessageOption.MessageType]);
             Assert.Equal(MessageType.Nack, outside.Options[DhcpMessageOption.MessageType]);
+            Assert.NotEqual(LeaseState.Active, StoredLeases()[new ClientIdentifier(Mac("00AABBCC000D"))].LeaseState);
         }
 
         [Fact]
