@@ -401,11 +401,11 @@ namespace RalvedorGrant.Net.Dhcp
         public static void DeleteScope(string scopeName)
         {
             // Make sure we have stuff to delete before deleting
-            using (RegistryKey rootKey = settingsRoot.OpenSubKey(@"Software\" + companyName))
+            using (RegistryKey rootKey = settingsRoot.OpenSubKey(@"Software\" + companyName + @"\DchpServer\" + scopeName))
             {
                 if (rootKey != null)
                 {
-                    settingsRoot.DeleteSubKeyTree(@"Software\" + companyName);
+                    settingsRoot.DeleteSubKeyTree(@"Software\" + companyName + @"\DchpServer\" + scopeName);
                 }
             }
         }

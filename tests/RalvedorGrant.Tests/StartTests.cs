@@ -106,12 +106,14 @@ namespace RalvedorGrant.Tests
         public void DeleteSettingsWipesTheRegistryAndOtherArgumentsAreRefused()
         {
             SaveScope();
+            Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"Software\Example Vendor\Other").Close();
 
             Assert.Equal("Invalid command line argument(s)", RunMain("-bogus").Trim());
             Assert.True(DhcpScope.ScopeExists());
             Assert.Equal("Settings Deleted", RunMain("-DeleteSettings").Trim());
             Assert.False(DhcpScope.ScopeExists());
             Assert.Null(DhcpScope.LoadScope());
+            Assert.NotNull(Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Example Vendor\Other"));
         }
     }
 }
