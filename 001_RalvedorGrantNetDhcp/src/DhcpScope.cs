@@ -179,8 +179,10 @@ namespace RalvedorGrant.Net.Dhcp
                 rootKey.SetValue("EndAddress", scope.EndAddress);
 
                 // Save options
-                if (rootKey.OpenSubKey("Options") != null)
+                RegistryKey oldOptionsKey = rootKey.OpenSubKey("Options");
+                if (oldOptionsKey != null)
                 {
+                    oldOptionsKey.Close();
                     rootKey.DeleteSubKeyTree("Options");
                 }
                 using (RegistryKey optionsKey = rootKey.CreateSubKey("Options"))
@@ -456,6 +458,7 @@ namespace RalvedorGrant.Net.Dhcp
             if (!createdNew)
             {
                 // Open existing instead
+                handle.Close();
                 handle = EventWaitHandle.OpenExisting(name, EventWaitHandleRights.FullControl);
             }
 
