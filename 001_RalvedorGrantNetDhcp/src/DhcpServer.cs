@@ -227,6 +227,11 @@ namespace RalvedorGrant.Net.Dhcp
         }
         private void HandleRequestAsync(IAsyncResult ar)
         {
+            // The receive that StopListening's Close completes has nothing to hand on
+            if (!keepListening)
+            {
+                return;
+            }
             // Exctract stateobject
             object[] receiveArguments = ar.AsyncState as object[];
             var listeningSocket = receiveArguments[0] as Socket;
@@ -280,7 +285,7 @@ namespace RalvedorGrant.Net.Dhcp
             Listen();
         }
         /// <summary>
-        /// Stop listening and wait for the worker threads to finish
+        /// Stop listening, wait for the worker threads to finish and release the port
         /// </summary>
         public void StopListening()
         {
@@ -290,6 +295,10 @@ namespace RalvedorGrant.Net.Dhcp
                 scope.StopListening();
             }
             WaitHandle.WaitAll(this.waitEvents.ToArray(), 20000, true);
+            if (listeningSocket != null)
+            {
+                listeningSocket.Close();
+            }
         }
         /// <summary>
         /// Get an IPAddress object from the index of the interface a dhcp request arrived on
@@ -591,7 +600,12 @@ namespace RalvedorGrant.Net.Dhcp
             requestedIP = reservation.ClientAddress;
 
             // First, assert that the reserved address has not been declined
-            if (declinedAddresses.ContainsKey(reservation.ClientAddress))
+            bool declined;
+            lock (declinedAddresses)
+            {
+                declined = declinedAddresses.ContainsKey(reservation.ClientAddress);
+            }
+            if (declined)
             {
                 HandleDeclinedAddress(request, response, requestType, requestedIP, clientIdentifier, hostName, reservation.ClientAddress);
                 return;
@@ -676,7 +690,12 @@ namespace RalvedorGrant.Net.Dhcp
                 var lease = scope.Leases[clientIdentifier];
 
                 // First, assert that the previous leased address has not been declined
-                if (declinedAddresses.ContainsKey(lease.ClientAddress))
+                bool declined;
+                lock (declinedAddresses)
+                {
+                    declined = declinedAddresses.ContainsKey(lease.ClientAddress);
+                }
+                if (declined)
                 {
                     HandleDeclinedAddress(request, response, requestType, requestedIP, clientIdentifier, hostName, lease.ClientAddress);
                     return;
@@ -766,9 +785,12 @@ namespace RalvedorGrant.Net.Dhcp
                     return true;
                 }
             }
-            if (declinedAddresses.ContainsKey(address))
+            lock (declinedAddresses)
             {
-                return true;
+                if (declinedAddresses.ContainsKey(address))
+                {
+                    return true;
+                }
             }
             return false;
         }
