@@ -98,9 +98,9 @@ namespace RalvedorGrant.Net.Dhcp {
         /// </summary>
         public DhcpReservation(PhysicalAddress physicalAddress, IPAddress reservedAddress) {
             if (physicalAddress == null) {
-                throw new ArgumentNullException("Parameter physicalAddress cannot be null");
+                throw new ArgumentNullException("physicalAddress", "Parameter physicalAddress cannot be null");
             } else if (reservedAddress == null) {
-                throw new ArgumentNullException("Parameter reservedAddress cannot be null");
+                throw new ArgumentNullException("reservedAddress", "Parameter reservedAddress cannot be null");
             }
             this.physicalAddress = physicalAddress;
             this.clientAddress = reservedAddress;
