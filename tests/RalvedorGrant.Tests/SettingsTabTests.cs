@@ -74,6 +74,10 @@ namespace RalvedorGrant.Tests
                 Assert.Equal("192.168.50.3", Field(settings, "dnsServer2TextBox"));
                 Assert.Equal(TimeSpan.FromDays(1), Ui.Find<LeaseTimeEditor>(settings).LeaseTime);
                 Assert.Equal("home.test", Field(settings, "domainNameTextBox"));
+                bool boxShown = false;
+                using (Ui.WhenShown<Form>(box => { boxShown = true; box.Close(); }))
+                    Ui.Find<DhcpSettingsPage>(settings).BackColor = System.Drawing.Color.White;
+                Assert.False(boxShown);
                 Ui.Click(settings, "Cancel");
             });
         }

@@ -53,8 +53,9 @@ namespace RalvedorGrant.Tests
 
         /// <summary>
         /// Hands the next form of type T that shows to answer; call it before what opens the form.
+        /// Disposing the timer it returns stops the watch.
         /// </summary>
-        public static void WhenShown<T>(Action<T> answer) where T : Form
+        public static System.Windows.Forms.Timer WhenShown<T>(Action<T> answer) where T : Form
         {
             // Mono keeps closed dialogs that nobody disposed among the open forms.
             Form[] before = Application.OpenForms.Cast<Form>().ToArray();
@@ -69,6 +70,7 @@ namespace RalvedorGrant.Tests
                 answer(form);
             };
             timer.Start();
+            return timer;
         }
 
         /// <summary>

@@ -326,7 +326,7 @@ namespace RalvedorGrant.Net.Dhcp.DhcpViewer
 			set
 			{
 				base.BackColor = value;
-				MessageBox.Show("BackColor: " + value.ToString());
+				System.Diagnostics.Debug.WriteLine("BackColor: " + value.ToString());
 			}
 		}
 
