@@ -228,6 +228,10 @@ namespace RalvedorGrant.Net.Dhcp.DhcpViewer
 				catch (Exception)
 				{
 				}
+				finally
+				{
+					sc.Dispose();
+				}
 			}
 		}
 
