@@ -181,11 +181,12 @@ namespace RalvedorGrant.Tests
             WriteComputer("2", "attic-pc", "attic", "192.168.50.33", "00AABBCC0043");
             WriteComputer("3", "reserved-pc", "", "192.168.50.19", "00:aa:bb:cc:00:41");
             WriteComputer("4", "offline-pc", "", null, "00AABBCC0044");
+            WriteComputer("5", "", "", "192.168.50.34", "00AABBCC0045");
             InWizard(wizard =>
             {
                 Press(wizard, "nextButton");
                 Assert.Equal("wizardStep2Panel", Page(wizard));
-                Assert.Equal(new[] { "attic-pc", "den-pc" }, Names(wizard, "computersListBox"));
+                Assert.Equal(new[] { "", "attic-pc", "den-pc" }, Names(wizard, "computersListBox"));
 
                 Choose(wizard, "computersListBox", "den-pc");
                 Press(wizard, "nextButton");

@@ -80,7 +80,7 @@ namespace RalvedorGrant.Net.Dhcp.DhcpViewer
                         // rather than skipping this computer.
                         computer.ipAddress = IPAddress.Parse(ip);
                     }
-                    if (computer.name != "" && computer.ipAddress != null)
+                    if (computer.ipAddress != null)
                     {
                         cc.Add (computer);
                     }
@@ -100,7 +100,9 @@ namespace RalvedorGrant.Net.Dhcp.DhcpViewer
                             computer.physicalAddresses[i] = PhysicalAddress.Parse(s);
                         }
                     }
+                    rkComputer.Close();
                 }
+                rkClient.Close();
             }
 
 
