@@ -983,7 +983,8 @@ namespace RalvedorGrant.Net.Dhcp.DhcpViewer
             string pAddressString = this.physicalAddressTextBox.Text.ToUpper();
             pAddressString = pAddressString.Replace("-", "");
 
-            if (!this.TryParse(pAddressString, out physicalAddress))
+            // An empty box parses to PhysicalAddress.None, which is no address either
+            if (!this.TryParse(pAddressString, out physicalAddress) || physicalAddress.Equals(PhysicalAddress.None))
             {
                 this.errorProvider1.SetError(this.physicalAddressTextBox, "Invalid Physical Address");
                 e.Cancel = true;
