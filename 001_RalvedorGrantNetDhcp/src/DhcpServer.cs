@@ -744,8 +744,8 @@ namespace RalvedorGrant.Net.Dhcp
                 scope.Leases.Add(clientIdentifier, lease);
                 lease.Name = hostName;
 
-                // Set Pending; an offer or a request that is NAKed gets a much shorter lease time,
-                // a request for the address it gets the full lease time
+                // Set Pending; an offer, or a request that is NAKed, is held for a minute, and a
+                // request that gets the address it asked for has the full lease time
                 lease.LeaseState = LeaseState.Pending;
                 lease.Expires = requestType == MessageType.Request && leaseIP.Equals(requestedIP)
                     ? DateTime.Now.AddSeconds((UInt32)scope.Options[DhcpMessageOption.IPAddressLeaseTime])
