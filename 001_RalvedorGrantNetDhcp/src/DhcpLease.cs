@@ -73,8 +73,12 @@ namespace RalvedorGrant.Net.Dhcp {
             this.expires = expires;
         }
 
+        /// <summary>
+        /// A lease the server has just handed out: it starts changed, so SaveLeases writes it.
+        /// </summary>
         public DhcpLease(PhysicalAddress physicalAddress, IPAddress reservedAddress, DateTime expires) : base(physicalAddress, reservedAddress) {
             this.expires = expires;
+            this.changed = true;
         }
 
         public DhcpLease(PhysicalAddress physicalAddress, IPAddress reservedAddress, DateTime expires, string name) : base(physicalAddress, reservedAddress, name) {
