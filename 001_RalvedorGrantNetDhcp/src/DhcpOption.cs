@@ -307,7 +307,7 @@ namespace RalvedorGrant.Net.Dhcp
 				case DhcpMessageOption.InterfaceMTU:
 				case DhcpMessageOption.MaximumDHCPMessageSize:
 					// The buffer is 2 header bytes plus a 2-byte value.
-					output = new byte[4 + 0];
+					output = new byte[2 + 2];
 					Array.Copy(Bytes.FromUInt16((UInt16)value), 0, output, 2, 2);
 					break;
 				case DhcpMessageOption.IPForwarding:
@@ -343,9 +343,9 @@ namespace RalvedorGrant.Net.Dhcp
 					break;
 				case DhcpMessageOption.PathMTUPlateauTable:
 					List<Byte> bytes = new List<byte>();
-					ushort[] shortInt = value as ushort[];
+					ushort[] plateaus = value as ushort[];
 
-					foreach (ushort num in shortInt)
+					foreach (ushort num in plateaus)
 						bytes.AddRange(Bytes.FromUInt16(num));
 
 					output = new byte[2 + bytes.Count];
@@ -425,89 +425,89 @@ namespace RalvedorGrant.Net.Dhcp
 		{
 			messageTypes = new Dictionary<DhcpMessageOption, Type>();
 
-			messageTypes.Add((DhcpMessageOption)1, typeof(IPAddress));
-			messageTypes.Add((DhcpMessageOption)28, typeof(IPAddress));
-			messageTypes.Add((DhcpMessageOption)32, typeof(IPAddress));
-			messageTypes.Add((DhcpMessageOption)50, typeof(IPAddress));
-			messageTypes.Add((DhcpMessageOption)54, typeof(IPAddress));
+			messageTypes.Add(DhcpMessageOption.SubnetMask, typeof(IPAddress));
+			messageTypes.Add(DhcpMessageOption.BroadcastAddress, typeof(IPAddress));
+			messageTypes.Add(DhcpMessageOption.RouterSolicitationAddress, typeof(IPAddress));
+			messageTypes.Add(DhcpMessageOption.RequestedIPAddress, typeof(IPAddress));
+			messageTypes.Add(DhcpMessageOption.ServerIdentifier, typeof(IPAddress));
 
-			messageTypes.Add((DhcpMessageOption)2, typeof(uint));
-			messageTypes.Add((DhcpMessageOption)24, typeof(uint));
-			messageTypes.Add((DhcpMessageOption)35, typeof(uint));
-			messageTypes.Add((DhcpMessageOption)38, typeof(uint));
-			messageTypes.Add((DhcpMessageOption)51, typeof(uint));
-			messageTypes.Add((DhcpMessageOption)58, typeof(uint));
-			messageTypes.Add((DhcpMessageOption)59, typeof(uint));
+			messageTypes.Add(DhcpMessageOption.TimeOffset, typeof(uint));
+			messageTypes.Add(DhcpMessageOption.PathMTUAgingTimeout, typeof(uint));
+			messageTypes.Add(DhcpMessageOption.ARPCacheTimeout, typeof(uint));
+			messageTypes.Add(DhcpMessageOption.TCPKeepaliveInterval, typeof(uint));
+			messageTypes.Add(DhcpMessageOption.IPAddressLeaseTime, typeof(uint));
+			messageTypes.Add(DhcpMessageOption.RenewalT1Time, typeof(uint));
+			messageTypes.Add(DhcpMessageOption.RenewalT2Time, typeof(uint));
 
-			messageTypes.Add((DhcpMessageOption)3, typeof(IPAddress[]));
-			messageTypes.Add((DhcpMessageOption)4, typeof(IPAddress[]));
-			messageTypes.Add((DhcpMessageOption)5, typeof(IPAddress[]));
-			messageTypes.Add((DhcpMessageOption)6, typeof(IPAddress[]));
-			messageTypes.Add((DhcpMessageOption)7, typeof(IPAddress[]));
-			messageTypes.Add((DhcpMessageOption)8, typeof(IPAddress[]));
-			messageTypes.Add((DhcpMessageOption)9, typeof(IPAddress[]));
-			messageTypes.Add((DhcpMessageOption)10, typeof(IPAddress[]));
-			messageTypes.Add((DhcpMessageOption)11, typeof(IPAddress[]));
-			messageTypes.Add((DhcpMessageOption)16, typeof(IPAddress[]));
-			messageTypes.Add((DhcpMessageOption)41, typeof(IPAddress[]));
-			messageTypes.Add((DhcpMessageOption)42, typeof(IPAddress[]));
-			messageTypes.Add((DhcpMessageOption)44, typeof(IPAddress[]));
-			messageTypes.Add((DhcpMessageOption)45, typeof(IPAddress[]));
-			messageTypes.Add((DhcpMessageOption)48, typeof(IPAddress[]));
-			messageTypes.Add((DhcpMessageOption)49, typeof(IPAddress[]));
-			messageTypes.Add((DhcpMessageOption)65, typeof(IPAddress[]));
-			messageTypes.Add((DhcpMessageOption)68, typeof(IPAddress[]));
-			messageTypes.Add((DhcpMessageOption)69, typeof(IPAddress[]));
-			messageTypes.Add((DhcpMessageOption)70, typeof(IPAddress[]));
-			messageTypes.Add((DhcpMessageOption)71, typeof(IPAddress[]));
-			messageTypes.Add((DhcpMessageOption)72, typeof(IPAddress[]));
-			messageTypes.Add((DhcpMessageOption)73, typeof(IPAddress[]));
-			messageTypes.Add((DhcpMessageOption)74, typeof(IPAddress[]));
-			messageTypes.Add((DhcpMessageOption)75, typeof(IPAddress[]));
-			messageTypes.Add((DhcpMessageOption)76, typeof(IPAddress[]));
+			messageTypes.Add(DhcpMessageOption.Router, typeof(IPAddress[]));
+			messageTypes.Add(DhcpMessageOption.TimeServer, typeof(IPAddress[]));
+			messageTypes.Add(DhcpMessageOption.NameServer, typeof(IPAddress[]));
+			messageTypes.Add(DhcpMessageOption.DomainNameServers, typeof(IPAddress[]));
+			messageTypes.Add(DhcpMessageOption.LogServer, typeof(IPAddress[]));
+			messageTypes.Add(DhcpMessageOption.CookieServer, typeof(IPAddress[]));
+			messageTypes.Add(DhcpMessageOption.LPRServer, typeof(IPAddress[]));
+			messageTypes.Add(DhcpMessageOption.ImpressServer, typeof(IPAddress[]));
+			messageTypes.Add(DhcpMessageOption.ResourceLocationServer, typeof(IPAddress[]));
+			messageTypes.Add(DhcpMessageOption.SwapServer, typeof(IPAddress[]));
+			messageTypes.Add(DhcpMessageOption.NetworkInformationServers, typeof(IPAddress[]));
+			messageTypes.Add(DhcpMessageOption.NetworkTimeProtocolServers, typeof(IPAddress[]));
+			messageTypes.Add(DhcpMessageOption.NetBIOSoverTCPIPNameServer, typeof(IPAddress[]));
+			messageTypes.Add(DhcpMessageOption.NetBIOSoverTCPIPDatagramDistributionServer, typeof(IPAddress[]));
+			messageTypes.Add(DhcpMessageOption.XWindowSystemFontServer, typeof(IPAddress[]));
+			messageTypes.Add(DhcpMessageOption.XWindowSystemDisplayManager, typeof(IPAddress[]));
+			messageTypes.Add(DhcpMessageOption.NetworkInformationServicePlusServersOption, typeof(IPAddress[]));
+			messageTypes.Add(DhcpMessageOption.MobileIPHomeAgentOption, typeof(IPAddress[]));
+			messageTypes.Add(DhcpMessageOption.SMTPServerOption, typeof(IPAddress[]));
+			messageTypes.Add(DhcpMessageOption.POPServerOption, typeof(IPAddress[]));
+			messageTypes.Add(DhcpMessageOption.NNTPServerOption, typeof(IPAddress[]));
+			messageTypes.Add(DhcpMessageOption.DefaultWWWServerOption, typeof(IPAddress[]));
+			messageTypes.Add(DhcpMessageOption.DefaultFingerServerOption, typeof(IPAddress[]));
+			messageTypes.Add(DhcpMessageOption.DefaultIRCOption, typeof(IPAddress[]));
+			messageTypes.Add(DhcpMessageOption.StreetTalkServerOption, typeof(IPAddress[]));
+			messageTypes.Add(DhcpMessageOption.StreetTalkDirectoryAssistanceServerOption, typeof(IPAddress[]));
 
-			messageTypes.Add((DhcpMessageOption)12, typeof(string));
-			messageTypes.Add((DhcpMessageOption)14, typeof(string));
-			messageTypes.Add((DhcpMessageOption)15, typeof(string));
-			messageTypes.Add((DhcpMessageOption)17, typeof(string));
-			messageTypes.Add((DhcpMessageOption)18, typeof(string));
-			messageTypes.Add((DhcpMessageOption)64, typeof(string));
-			messageTypes.Add((DhcpMessageOption)66, typeof(string));
-			messageTypes.Add((DhcpMessageOption)67, typeof(string));
+			messageTypes.Add(DhcpMessageOption.HostName, typeof(string));
+			messageTypes.Add(DhcpMessageOption.MeritDumpFile, typeof(string));
+			messageTypes.Add(DhcpMessageOption.DomainName, typeof(string));
+			messageTypes.Add(DhcpMessageOption.RootPath, typeof(string));
+			messageTypes.Add(DhcpMessageOption.ExtensionsPath, typeof(string));
+			messageTypes.Add(DhcpMessageOption.NetworkInformationServicePlusDomainOption, typeof(string));
+			messageTypes.Add(DhcpMessageOption.TFTPServerName, typeof(string));
+			messageTypes.Add(DhcpMessageOption.BootfileName, typeof(string));
 
-			messageTypes.Add((DhcpMessageOption)13, typeof(UInt16));
-			messageTypes.Add((DhcpMessageOption)22, typeof(UInt16));
-			messageTypes.Add((DhcpMessageOption)26, typeof(UInt16));
-			messageTypes.Add((DhcpMessageOption)57, typeof(UInt16));
+			messageTypes.Add(DhcpMessageOption.BootFileSize, typeof(UInt16));
+			messageTypes.Add(DhcpMessageOption.MaximumDatagramReassemblySize, typeof(UInt16));
+			messageTypes.Add(DhcpMessageOption.InterfaceMTU, typeof(UInt16));
+			messageTypes.Add(DhcpMessageOption.MaximumDHCPMessageSize, typeof(UInt16));
 
-			messageTypes.Add((DhcpMessageOption)19, typeof(bool));
-			messageTypes.Add((DhcpMessageOption)20, typeof(bool));
-			messageTypes.Add((DhcpMessageOption)27, typeof(bool));
-			messageTypes.Add((DhcpMessageOption)29, typeof(bool));
-			messageTypes.Add((DhcpMessageOption)30, typeof(bool));
-			messageTypes.Add((DhcpMessageOption)31, typeof(bool));
-			messageTypes.Add((DhcpMessageOption)34, typeof(bool));
-			messageTypes.Add((DhcpMessageOption)36, typeof(bool));
-			messageTypes.Add((DhcpMessageOption)39, typeof(bool));
-			messageTypes.Add((DhcpMessageOption)116, typeof(bool));
+			messageTypes.Add(DhcpMessageOption.IPForwarding, typeof(bool));
+			messageTypes.Add(DhcpMessageOption.NonLocaSourceRouting, typeof(bool));
+			messageTypes.Add(DhcpMessageOption.AllSubnetsAreLocal, typeof(bool));
+			messageTypes.Add(DhcpMessageOption.PerformMaskDiscovery, typeof(bool));
+			messageTypes.Add(DhcpMessageOption.MaskSupplier, typeof(bool));
+			messageTypes.Add(DhcpMessageOption.PerformRouterDiscovery, typeof(bool));
+			messageTypes.Add(DhcpMessageOption.TrailerEncapsulation, typeof(bool));
+			messageTypes.Add(DhcpMessageOption.EthernetEncapsulation, typeof(bool));
+			messageTypes.Add(DhcpMessageOption.TCPKeepaliveGarbage, typeof(bool));
+			messageTypes.Add(DhcpMessageOption.AutoConfigure, typeof(bool));
 
-			messageTypes.Add((DhcpMessageOption)21, typeof(PolicyFilterOption[]));
+			messageTypes.Add(DhcpMessageOption.PolicyFilter, typeof(PolicyFilterOption[]));
 
-			messageTypes.Add((DhcpMessageOption)23, typeof(byte));
-			messageTypes.Add((DhcpMessageOption)37, typeof(byte));
+			messageTypes.Add(DhcpMessageOption.DefaultIPTimeToLive, typeof(byte));
+			messageTypes.Add(DhcpMessageOption.TCPDefaultTTL, typeof(byte));
 
-			messageTypes.Add((DhcpMessageOption)25, typeof(UInt16[]));
+			messageTypes.Add(DhcpMessageOption.PathMTUPlateauTable, typeof(UInt16[]));
 
-			messageTypes.Add((DhcpMessageOption)33, typeof(StaticRouterOption[]));
+			messageTypes.Add(DhcpMessageOption.StaticRoute, typeof(StaticRouterOption[]));
 
-			messageTypes.Add((DhcpMessageOption)46, typeof(DhcpTypes.NodeType));
-			messageTypes.Add((DhcpMessageOption)52, typeof(OptionOverload));
-			messageTypes.Add((DhcpMessageOption)53, typeof(MessageType));
+			messageTypes.Add(DhcpMessageOption.NetBIOSoverTCPIPNodeType, typeof(DhcpTypes.NodeType));
+			messageTypes.Add(DhcpMessageOption.OptionOverload, typeof(OptionOverload));
+			messageTypes.Add(DhcpMessageOption.MessageType, typeof(MessageType));
 
-			messageTypes.Add((DhcpMessageOption)55, typeof(DhcpMessageOption[]));
+			messageTypes.Add(DhcpMessageOption.ParameterRequestList, typeof(DhcpMessageOption[]));
 
-			messageTypes.Add((DhcpMessageOption)61, typeof(ClientIdentifier));
-			messageTypes.Add((DhcpMessageOption)81, typeof(ClientFqdn));
+			messageTypes.Add(DhcpMessageOption.ClientIdentifier, typeof(ClientIdentifier));
+			messageTypes.Add(DhcpMessageOption.FullyQualifiedDomainName, typeof(ClientFqdn));
 
 			messageTypes.Add((DhcpMessageOption)40, typeof(string));
 			messageTypes.Add((DhcpMessageOption)43, typeof(string));
@@ -561,11 +561,11 @@ namespace RalvedorGrant.Net.Dhcp
 			}
 			else if (t == typeof(UInt16[]))
 			{
-				UInt16[] filteroptions = o as UInt16[];
+				UInt16[] plateaus = o as UInt16[];
 
 				String output = "";
-				foreach (UInt16 filter in filteroptions)
-					output += filter.ToString() + ",";
+				foreach (UInt16 plateau in plateaus)
+					output += plateau.ToString() + ",";
 
 				return output;
 			}
@@ -581,11 +581,11 @@ namespace RalvedorGrant.Net.Dhcp
 			}
 			else if (t == typeof(DhcpMessageOption[]))
 			{
-				DhcpMessageOption[] routeroptions = o as DhcpMessageOption[];
+				DhcpMessageOption[] parameters = o as DhcpMessageOption[];
 
 				String output = "";
-				foreach (DhcpMessageOption route in routeroptions)
-					output += route.ToString() + ",";
+				foreach (DhcpMessageOption parameter in parameters)
+					output += parameter.ToString() + ",";
 
 				return output;
 			}
