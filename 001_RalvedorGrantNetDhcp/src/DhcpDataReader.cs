@@ -55,9 +55,7 @@ namespace RalvedorGrant.Net.Dhcp
     public PhysicalAddress ReadPhysicalAddress()
     {
       // Hardware addresses are read as exactly six bytes.
-      var ha = reader.ReadBytes(6);
-      var phys = new PhysicalAddress(ha);
-      return phys;
+      return new PhysicalAddress(reader.ReadBytes(6));
     }
 
     public string ReadString(int length)

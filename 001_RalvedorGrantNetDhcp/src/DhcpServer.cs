@@ -830,7 +830,7 @@ namespace RalvedorGrant.Net.Dhcp
                         var removeAddrList = new List<IPAddress>();
                         foreach (var address in declinedAddresses.Keys)
                         {
-                            if ((DateTime)declinedAddresses[address] < DateTime.Now)
+                            if (declinedAddresses[address] < DateTime.Now)
                             {
                                 removeAddrList.Add(address);
                             }
