@@ -161,7 +161,7 @@ namespace RalvedorGrant.Net.Dhcp.DhcpViewer
             this.newComputerRadioButton.TabIndex = 1;
             this.newComputerRadioButton.Text = "New Computer";
             this.newComputerRadioButton.UseVisualStyleBackColor = true;
-            this.newComputerRadioButton.CheckedChanged += new EventHandler(this.existingComputerRadioButton_CheckedChanged);
+            this.newComputerRadioButton.CheckedChanged += new EventHandler(this.RadioButton_CheckedChanged);
 
             // existingComputerRadioButton
             this.existingComputerRadioButton.AutoSize = true;
@@ -176,7 +176,7 @@ namespace RalvedorGrant.Net.Dhcp.DhcpViewer
             this.existingComputerRadioButton.TabStop = true;
             this.existingComputerRadioButton.Text = "Existing Computer";
             this.existingComputerRadioButton.UseVisualStyleBackColor = true;
-            this.existingComputerRadioButton.CheckedChanged += new EventHandler(this.existingComputerRadioButton_CheckedChanged);
+            this.existingComputerRadioButton.CheckedChanged += new EventHandler(this.RadioButton_CheckedChanged);
 
             // cancelButton
             this.cancelButton.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
@@ -284,7 +284,7 @@ namespace RalvedorGrant.Net.Dhcp.DhcpViewer
             this.existingLeaseRadioButton.TabIndex = 2;
             this.existingLeaseRadioButton.Text = "Existing Lease";
             this.existingLeaseRadioButton.UseVisualStyleBackColor = true;
-            this.existingLeaseRadioButton.CheckedChanged += new EventHandler(this.existingComputerRadioButton_CheckedChanged);
+            this.existingLeaseRadioButton.CheckedChanged += new EventHandler(this.RadioButton_CheckedChanged);
 
             // wizardTitleLabel3
             this.wizardTitleLabel3.AutoSize = true;
@@ -1046,7 +1046,7 @@ namespace RalvedorGrant.Net.Dhcp.DhcpViewer
         /// <summary>
         /// This handler is shared by all three radio buttons. Any checked choice allows Next.
         /// </summary>
-        private void existingComputerRadioButton_CheckedChanged(object sender, EventArgs e)
+        private void RadioButton_CheckedChanged(object sender, EventArgs e)
         {
             if (this.newComputerRadioButton.Checked || this.existingComputerRadioButton.Checked || this.existingLeaseRadioButton.Checked)
             {

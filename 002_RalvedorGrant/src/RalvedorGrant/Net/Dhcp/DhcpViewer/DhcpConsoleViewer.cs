@@ -191,7 +191,7 @@ namespace RalvedorGrant.Net.Dhcp.DhcpViewer
 
                 // The Tag holds the lease itself; remove and make-reservation tell the view apart
                 // by the Tag's type.
-                item.Tag = (object)cur;
+                item.Tag = cur;
 
                 fancyListView1.Items.Add(item);
             }
@@ -243,7 +243,7 @@ namespace RalvedorGrant.Net.Dhcp.DhcpViewer
 
                 ListViewItem item = new ListViewItem(items);
 
-                item.Tag = (object)cur;
+                item.Tag = cur;
 
                 fancyListView1.Items.Add(item);
             }
@@ -305,9 +305,9 @@ namespace RalvedorGrant.Net.Dhcp.DhcpViewer
                     return;
 
                 DhcpLease l = item.Tag as DhcpLease;
-                DhcpScope x = new DhcpScope();
+                DhcpScope scope = new DhcpScope();
 
-                x.DeleteLease(l);
+                scope.DeleteLease(l);
 
                 // Reload is raised before the view is rebuilt so listeners see the deletion.
                 DhcpScope.RaiseLeasesReload();

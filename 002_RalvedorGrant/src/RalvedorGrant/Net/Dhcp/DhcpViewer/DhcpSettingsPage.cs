@@ -72,7 +72,7 @@ namespace RalvedorGrant.Net.Dhcp.DhcpViewer
 		}
 
 
-		void routerAddressTextBox_Validating(object sender, CancelEventArgs e)
+		void ipAddressTextBox_Validating(object sender, CancelEventArgs e)
 		{
 			TextBox tb = sender as TextBox;
 			IPAddress outputIp;
@@ -421,7 +421,7 @@ namespace RalvedorGrant.Net.Dhcp.DhcpViewer
 			this.addressRangeEndTextBox.Name = "addressRangeEndTextBox";
 			this.addressRangeEndTextBox.Size = new Size(113, 20);
 			this.addressRangeEndTextBox.TabIndex = 1;
-			this.addressRangeEndTextBox.Validating += new CancelEventHandler(this.routerAddressTextBox_Validating);
+			this.addressRangeEndTextBox.Validating += new CancelEventHandler(this.ipAddressTextBox_Validating);
 			// 
 			// subnetAddressTextBox
 			// 
@@ -432,7 +432,7 @@ namespace RalvedorGrant.Net.Dhcp.DhcpViewer
 			this.subnetAddressTextBox.Name = "subnetAddressTextBox";
 			this.subnetAddressTextBox.Size = new Size(113, 20);
 			this.subnetAddressTextBox.TabIndex = 2;
-			this.subnetAddressTextBox.Validating += new CancelEventHandler(this.routerAddressTextBox_Validating);
+			this.subnetAddressTextBox.Validating += new CancelEventHandler(this.ipAddressTextBox_Validating);
 			// 
 			// routerAddressTextBox
 			// 
@@ -443,7 +443,7 @@ namespace RalvedorGrant.Net.Dhcp.DhcpViewer
 			this.routerAddressTextBox.Name = "routerAddressTextBox";
 			this.routerAddressTextBox.Size = new Size(113, 20);
 			this.routerAddressTextBox.TabIndex = 3;
-			this.routerAddressTextBox.Validating += new CancelEventHandler(this.routerAddressTextBox_Validating);
+			this.routerAddressTextBox.Validating += new CancelEventHandler(this.ipAddressTextBox_Validating);
 			// 
 			// label2
 			// 
@@ -464,7 +464,7 @@ namespace RalvedorGrant.Net.Dhcp.DhcpViewer
 			this.dnsServer1TextBox.Name = "dnsServer1TextBox";
 			this.dnsServer1TextBox.Size = new Size(113, 20);
 			this.dnsServer1TextBox.TabIndex = 4;
-			this.dnsServer1TextBox.Validating += new CancelEventHandler(this.routerAddressTextBox_Validating);
+			this.dnsServer1TextBox.Validating += new CancelEventHandler(this.ipAddressTextBox_Validating);
 			// 
 			// label1
 			// 
@@ -525,7 +525,7 @@ namespace RalvedorGrant.Net.Dhcp.DhcpViewer
 			this.dnsServer2TextBox.Name = "dnsServer2TextBox";
 			this.dnsServer2TextBox.Size = new Size(113, 20);
 			this.dnsServer2TextBox.TabIndex = 5;
-			this.dnsServer2TextBox.Validating += new CancelEventHandler(this.routerAddressTextBox_Validating);
+			this.dnsServer2TextBox.Validating += new CancelEventHandler(this.ipAddressTextBox_Validating);
 			// 
 			// label5
 			// 
@@ -554,7 +554,7 @@ namespace RalvedorGrant.Net.Dhcp.DhcpViewer
 			this.addressRangeStartTextBox.Name = "addressRangeStartTextBox";
 			this.addressRangeStartTextBox.Size = new Size(113, 20);
 			this.addressRangeStartTextBox.TabIndex = 0;
-			this.addressRangeStartTextBox.Validating += new CancelEventHandler(this.routerAddressTextBox_Validating);
+			this.addressRangeStartTextBox.Validating += new CancelEventHandler(this.ipAddressTextBox_Validating);
 			// 
 			// label8
 			// 

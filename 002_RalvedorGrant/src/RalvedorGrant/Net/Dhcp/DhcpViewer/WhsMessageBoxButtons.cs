@@ -1,7 +1,7 @@
 namespace RalvedorGrant.Net.Dhcp.DhcpViewer
 {
     /// <summary>
-    /// Message box buttons that can be used in a MessageBoxBase
+    /// Message box buttons that can be used in a WhsMessageBox
     /// </summary>
     public enum WhsMessageBoxButtons
     {
